@@ -26,9 +26,28 @@ namespace ASCOM.RalvatroCCD
     }
 
     /// <summary>
+    /// Fills a browser with every id that the two libraries enumerate, shows it and returns the
+    /// chosen id, or "" when none is chosen.
+    /// </summary>
+    public static string SelectCamera( IWin32Window Owner, bool Camera, bool Filter )
+    {
+      CameraBrowse Browse = new CameraBrowse();
+      Browse.BrowseForFilters = Filter;
+      CDriverCCDandETH.EnumCallBack Add = new CDriverCCDandETH.EnumCallBack( Browse.AddCamera );
+      CDriverCCDandETH.Enumerate( Add );
+      CDriverCMOS.Enumerate( Add );
+      Browse.CameraScanDone( Camera, Filter );
+      Browse.ShowDialog( Owner );
+      // Under Mono a modal dialog closed by Dispose(), as this one is, leaves its owner disabled.
+      if( Owner is Control )
+        ( (Control)Owner ).Enabled = true;
+      return Browse.SelectedCameraId;
+    }
+
+    /// <summary>
     /// Each id is connected only for its probe and disconnected afterwards, so listing never leaves
-    /// a camera held. Ids that fail to connect or report no CCD chip are skipped. The list box
-    /// index then no longer matches CameraIds.
+    /// a camera held. Ids that fail to connect or report no CCD chip are skipped and dropped from
+    /// CameraIds, so the list box index keeps matching it.
     /// </summary>
     public void CameraScanDone( bool Camera, bool Filter )
     {
@@ -56,6 +75,8 @@ namespace ASCOM.RalvatroCCD
             CameraDriver._GetStringParameter( CameraHandle, (uint)CStringParameter.NAME, 255, Text );
             listBoxCameras.Items.Add( Text.ToString() + " (id=" + Id.ToString() + ")" );
           }
+          else
+            CameraIds.RemoveAt( i-- );
           CameraHandler.DisconnectCamera( Id, Camera, Filter );
         }
       }

@@ -198,6 +198,9 @@ namespace ASCOM.RalvatroCCD
 
                 try { CameraActGain = UInt32.Parse(driverProfile.GetValue(s_csDriverID, csGain, "")); }
                 catch { CameraActGain = 0; }
+
+                try { FanControl = Int32.Parse(driverProfile.GetValue(s_csDriverID, csFanControl2, "")); }
+                catch { FanControl = Int32.MaxValue; }
             }
         }
 
@@ -217,6 +220,7 @@ namespace ASCOM.RalvatroCCD
                 driverProfile.WriteValue(s_csDriverID, csPreflash, Preflash.ToString());
                 driverProfile.WriteValue(s_csDriverID, csPreflashNumDelete, PreflashNumDelete.ToString());
                 driverProfile.WriteValue(s_csDriverID, csGain, CameraActGain.ToString());
+                driverProfile.WriteValue(s_csDriverID, csFanControl2, FanControl.ToString());
             }
         }
 
@@ -587,6 +591,8 @@ namespace ASCOM.RalvatroCCD
                     lock (CameraDriverLock) { Driver._AbortExposure(CameraHandle, 0); }
                 }
                 ExpInProgress = false;
+                // With no image size left, ImageReady and ImageArray report no image.
+                ImageDataW = 0;
             }
             if (!(Driver is CDriverCMOS))
             {
@@ -987,6 +993,54 @@ namespace ASCOM.RalvatroCCD
             }
         }
 
+        /// <summary>
+        /// The last image, ImageDataW by ImageDataD. Element [x, y] is the binned pixel at
+        /// (StartX + x, StartY + y) counted from the top left; the camera sends the rows from the
+        /// bottom edge up, so they are turned over here. A CMOS image marked by ImageReady or
+        /// StopExposure is downloaded first.
+        /// </summary>
+        public object ImageArray
+        {
+            get
+            {
+                lock (ExpLock)
+                {
+                    if (DownloadNewImage) LoadImageFromaCamera();
+                    if ((ImageDataW == 0) || ExpInProgress)
+                    {
+                        LastErrorString = "Image not ready.";
+                        throw new Exception(LastErrorString);
+                    }
+                    Int32[,] Image = new Int32[ImageDataW, ImageDataD];
+                    for (int y = 0; y < ImageDataD; y++)
+                    {
+                        for (int x = 0; x < ImageDataW; x++)
+                        {
+                            Image[x, y] = ImageData[(ImageDataD - 1 - y) * ImageDataW + x];
+                        }
+                    }
+                    return Image;
+                }
+            }
+        }
+
+        public object ImageArrayVariant
+        {
+            get
+            {
+                Int32[,] Image = (Int32[,])ImageArray;
+                ImageDataVariant = new Object[Image.GetLength(0), Image.GetLength(1)];
+                for (int y = 0; y < Image.GetLength(1); y++)
+                {
+                    for (int x = 0; x < Image.GetLength(0); x++)
+                    {
+                        ImageDataVariant[x, y] = Image[x, y];
+                    }
+                }
+                return ImageDataVariant;
+            }
+        }
+
         public Int16 BinX
         {
             get
@@ -1347,9 +1401,9 @@ namespace ASCOM.RalvatroCCD
                     if (RAWaiting)
                     {
                         GTimer.Stop();
-                        // RA is waiting, so this Dec pulse pairs with it. North is positive here,
-                        // as in the waiting branch.
-                        Driver._MoveTelescope(CameraHandle, (short)RADurationMs, (short)Duration);
+                        // RA is waiting, so this Dec pulse pairs with it, signed as in the waiting
+                        // branch: North positive, South negative.
+                        Driver._MoveTelescope(CameraHandle, (short)RADurationMs, (short)((Direction == GuideDirections.guideNorth) ? Duration : -Duration));
                         RAWaiting = false;
                         RADurationMs = 0;
                     }
@@ -1368,7 +1422,8 @@ namespace ASCOM.RalvatroCCD
                     if (DecWaiting)
                     {
                         GTimer.Stop();
-                        Driver._MoveTelescope(CameraHandle, (short)Duration, (short)DecDurationMs);
+                        // Dec is waiting; this RA pulse is signed East positive, West negative.
+                        Driver._MoveTelescope(CameraHandle, (short)((Direction == GuideDirections.guideEast) ? Duration : -Duration), (short)DecDurationMs);
                         DecWaiting = false;
                         DecDurationMs = 0;
                     }                   
