@@ -112,6 +112,7 @@ namespace ASCOM.RalvatroCCD.Tests
         [Fact]
         public void CleanTimerClearsTheSensorAndReadsThePower()
         {
+            Set("cooler speed", "60");
             GXCamera camera = Camera(Ccd);
             camera.SetCCDTemperature = 10;
             Assert.Equal(0, camera.CoolerPower);
