@@ -151,10 +151,6 @@ void Release( unsigned handle )
     c->used = 0;
 }
 
-void RegisterNotifyHWND( unsigned handle, void *hwnd )
-{
-}
-
 byte GetBooleanParameter( unsigned handle, unsigned index, byte *value )
 {
   camera *c = get( handle );
