@@ -43,7 +43,7 @@ typedef struct {
   unsigned id;
   double temp_from, temp_time, temp_target; /* the chip moves from temp_from toward temp_target */
   unsigned filter, binx, biny, gain;
-  double start, exptime, stopped; /* exposure: start time, requested length, when it ended */
+  double start, exptime;          /* exposure: start time, length */
   int light, exposing, image;     /* image: an exposure waits to be read */
   int x, y, w, d;                 /* the CMOS exposure's window */
   double move_until;
@@ -319,7 +319,6 @@ byte StartExposure( unsigned handle, double exptime, byte use_shutter, int x, in
   c->light = use_shutter;
   c->start = now();
   c->exptime = exptime;
-  c->stopped = 0;
   c->x = x;
   c->y = y;
   c->w = w;
@@ -349,8 +348,7 @@ byte AbortExposure( unsigned handle, byte download )
     return 0;
   if( c->exposing ) {
     c->exposing = 0;
-    c->stopped = now();
-    c->exptime = c->stopped - c->start;
+    c->exptime = now() - c->start;
     c->image = download;
   }
   return 1;
