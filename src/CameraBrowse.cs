@@ -46,8 +46,9 @@ namespace ASCOM.RalvatroCCD
 
     /// <summary>
     /// Each id is connected only for its probe and disconnected afterwards, so listing never leaves
-    /// a camera held. Ids that fail to connect or report no CCD chip are skipped and dropped from
-    /// CameraIds, so the list box index keeps matching it.
+    /// a camera held; one that another client holds is not connected, so it is left to that client.
+    /// Ids that fail to connect or report no CCD chip are skipped and dropped from CameraIds, so
+    /// the list box index keeps matching it.
     /// </summary>
     public void CameraScanDone( bool Camera, bool Filter )
     {
@@ -57,7 +58,8 @@ namespace ASCOM.RalvatroCCD
           byte present = 0;
           uint CameraHandle = UInt32.MaxValue;
           CDriverCCDandETH CameraDriver = null;
-          if( CameraHandler.ConnectCamera( Id, Camera, Filter ) ) {
+          bool Connected = CameraHandler.ConnectCamera( Id, Camera, Filter );
+          if( Connected ) {
             CameraHandle = CameraHandler.GetCameraHandle( Id );
             CameraDriver = CameraHandler.GetCameraDriver( Id );
           }
@@ -77,7 +79,8 @@ namespace ASCOM.RalvatroCCD
           }
           else
             CameraIds.RemoveAt( i-- );
-          CameraHandler.DisconnectCamera( Id, Camera, Filter );
+          if( Connected )
+            CameraHandler.DisconnectCamera( Id, Camera, Filter );
         }
       }
     }

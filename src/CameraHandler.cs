@@ -50,7 +50,7 @@ namespace ASCOM.RalvatroCCD
         CDriverCCDandETH.EnumCallBack EnumCMOS = new CDriverCCDandETH.EnumCallBack( GetFirstCamera_CB );
         CDriverCMOS.Enumerate( EnumCMOS );
       }
-      if( ( FirstCameraId == 0 ) && ( Cameras.Count == 1 ) ) {
+      if( ( FirstCameraId == 0 ) && ( Cameras.Count == 1 ) && ( Cameras[0] != null ) ) {
         CameraElem CE = (CameraElem)Cameras[0];
         if( ( ( Camera && !CE.CameraConnect ) || ( Filter && !CE.FiltersConnect ) ) ) {
           FirstCameraId = CE.CameraId;
@@ -152,6 +152,8 @@ namespace ASCOM.RalvatroCCD
         // When the CCD driver gives no handle or reports no CCD chip, the CMOS driver is tried
         // instead.
         if( ( CE.CameraHandle == UInt32.MaxValue ) || ( CE.Driver._GetBooleanParameter( CE.CameraHandle, (uint)CBooleanParameter.INTERFACE_CCD_PRESENT, out value ) == 0 ) || ( value == 0 ) ) {
+          if( CE.CameraHandle != UInt32.MaxValue )
+            CE.Driver._Release( CE.CameraHandle );
           CE.Driver = new CDriverCMOS();
           CE.CameraHandle = CE.Driver._Initialize2( CE.CameraId );
           if( CE.CameraHandle != UInt32.MaxValue ) {		// check presence of CCD chip

@@ -937,7 +937,7 @@ namespace ASCOM.RalvatroCCD
                         if (Driver._GetImageTimeStamp(CameraHandle, out year, out month, out day, out hour, out minute, out second) != 0)
                         {
                             ExpStartTime = year.ToString("0000") + "-" + month.ToString("00") + "-" + day.ToString("00") +
-                               "T" + hour.ToString("00") + ":" + minute.ToString("00") + ":" + second.ToString("00.0000");
+                               "T" + hour.ToString("00") + ":" + minute.ToString("00") + ":" + second.ToString("00.0000", CultureInfo.InvariantCulture);
                         }
                     }                   
                 }
@@ -1367,7 +1367,7 @@ namespace ASCOM.RalvatroCCD
         {
             get
             {
-                if (!AbleToGuide) return false;
+                if ((!AbleToGuide) || (!CameraConnected)) return false;
                 Byte Result;
                 lock (CameraDriverLock)
                 {
@@ -1454,6 +1454,8 @@ namespace ASCOM.RalvatroCCD
         {
             lock (CameraDriverLock)
             {
+                // Stopped so that the next single pulse gets a full 50 ms window.
+                GTimer.Stop();
                 if (RAWaiting || DecWaiting)
                 {
                     RAWaiting = false;
@@ -1684,6 +1686,7 @@ namespace ASCOM.RalvatroCCD
                 // capability and camera changes from the probe remain in memory.
                 SaveSettings();
             }
+            F.Dispose();
         }
 
         /// <summary>
@@ -1768,8 +1771,8 @@ namespace ASCOM.RalvatroCCD
                 Driver._Close(CameraHandle);
                 closeTime2 = System.DateTime.Now.Subtract(before);
                 // Example: opens of 80 and 90 ms give 85; closes of 110 and 130 ms give 120.
-                ShutterOpenTime = (openTime.Milliseconds + openTime2.Milliseconds) / 2;
-                ShutterCloseTime = (closeTime.Milliseconds + closeTime2.Milliseconds) / 2;
+                ShutterOpenTime = (int)((openTime.TotalMilliseconds + openTime2.TotalMilliseconds) / 2);
+                ShutterCloseTime = (int)((closeTime.TotalMilliseconds + closeTime2.TotalMilliseconds) / 2);
                 // The sensor is cleared after the shutter cycling so the first exposure does not
                 // start from charge gathered during the test.
                 Driver._ClearSensor(CameraHandle);
@@ -1851,8 +1854,11 @@ namespace ASCOM.RalvatroCCD
                     }
                 }
             }
+            // Heating and fan that are unset (Int32.MaxValue) or above this camera's maximum are
+            // clamped to it, as the setup dialog does.
             if (AbleToHeating)
             {
+                if (Heating > MaxHeatingValue) Heating = MaxHeatingValue;
                 lock (CameraDriverLock)
                 {
                     Driver._SetWindowHeating(CameraHandle, (Byte)Heating);
@@ -1860,6 +1866,7 @@ namespace ASCOM.RalvatroCCD
             }
             if (AbleToFan)
             {
+                if (FanControl > FanControlMax) FanControl = FanControlMax;
                 lock (CameraDriverLock)
                 {
                     // A fan error is swallowed so that connecting still finishes and the clean
@@ -2033,7 +2040,7 @@ namespace ASCOM.RalvatroCCD
                 if (CameraConnected)
                 {
                     UInt32 Value;
-                    if (GetIntegerParameter(CameraHandle, 10, out Value) != 0) return Value / 1000;
+                    if (GetIntegerParameter(CameraHandle, 10, out Value) != 0) return Value / 1000.0;
                     else return 2147483;
                 }
                 else

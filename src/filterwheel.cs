@@ -150,15 +150,18 @@ namespace ASCOM.RalvatroCCD
                 if (CameraConnected)
                 {
                     byte cameraReady;
-                    if (Driver._GetBooleanParameter(CameraHandle, 
-                                                (uint)Drivers.gbpConnected, 
-                                                out cameraReady) == 0
-                        || cameraReady == 0)
+                    lock (CameraDriverLock)
                     {
-                        // SetCameraConnect(false) releases the shared connection before reporting
-                        // false, so the next connect starts clean.
-                        SetCameraConnect(false);
-                        LastErrorString = "Connection to camera failed.";
+                        if (Driver._GetBooleanParameter(CameraHandle, 
+                                                    (uint)Drivers.gbpConnected, 
+                                                    out cameraReady) == 0
+                            || cameraReady == 0)
+                        {
+                            // SetCameraConnect(false) releases the shared connection before
+                            // reporting false, so the next connect starts clean.
+                            SetCameraConnect(false);
+                            LastErrorString = "Connection to camera failed.";
+                        }
                     }
                 }
                 return this.CameraConnected;
@@ -424,6 +427,7 @@ namespace ASCOM.RalvatroCCD
                     CameraId = previousId;
             }
             catch { CameraId = previousId; }
+            setupForm.Dispose();
 
             // The new id takes effect on the next connect. An existing connection keeps its old
             // camera.
@@ -434,6 +438,18 @@ namespace ASCOM.RalvatroCCD
         #region not implemented
         public string Action(string actionName, string actionParameters)
         {
+            // The one action in SupportedActions: the shared camera's line time.
+            if (actionName == "LineTime")
+            {
+                uint lineTime;
+                lock (CameraDriverLock)
+                {
+                    if (CameraConnected && Driver._GetIntegerParameter(CameraHandle,
+                                            (uint)Drivers.gipLineTime, out lineTime) != 0)
+                        return lineTime.ToString();
+                }
+                throw new NotConnectedException();
+            }
             throw new MethodNotImplementedException("Action");
         }
 

@@ -41,6 +41,13 @@ namespace ASCOM.RalvatroCCD.Tests
             DriverException e = Assert.Throws<DriverException>(() => camera.Connected = true);
             Assert.Equal("Camera not ready.", e.Message);
             Assert.False(camera.Connected);
+
+            // Nor is the first camera when none is found, also after one was connected and released.
+            CameraHandler.Cameras.Clear(); // as in a new process
+            Camera(Ccd).Connected = false;
+            Cameras("none", "none");
+            camera = Camera(0, false);
+            Assert.Equal("Camera not ready.", Assert.Throws<DriverException>(() => camera.Connected = true).Message);
         }
 
         [Fact]

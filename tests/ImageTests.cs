@@ -41,12 +41,15 @@ namespace ASCOM.RalvatroCCD.Tests
             camera.NumX = 10;
             camera.NumY = 8;
             DateTime before = DateTime.UtcNow;
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a decimal comma
             camera.StartExposure(seconds, true);
             bool synchronous = (id == Ccd) && (seconds <= 0.25);
             Assert.Equal(synchronous ? CameraStates.cameraIdle : CameraStates.cameraExposing, camera.CameraState);
             WaitFor(() => camera.ImageReady);
             Assert.Equal(CameraStates.cameraIdle, camera.CameraState);
             int[,] image = (int[,])camera.ImageArray;
+            CultureInfo.CurrentCulture = culture;
             // Light with filter 0: 1050 a second for each of the 4 binned pixels.
             Assert.InRange(CheckPositions(camera, image), seconds * 4200, seconds * 4200 * 1.3);
             object[,] variant = (object[,])camera.ImageArrayVariant;

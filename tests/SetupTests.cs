@@ -52,7 +52,7 @@ namespace ASCOM.RalvatroCCD.Tests
             ClearSettings("Camera", CameraDriverId);
             first.SaveSettings();
             Assert.Equal(values, names.Select(n => Get(n)));
-            Camera(Ccd);
+            Camera(Ccd).Connected = false;
             Assert.Contains("SetFan 1001 2", Log());
 
             ClearSettings("Camera", CameraDriverId);
@@ -61,6 +61,11 @@ namespace ASCOM.RalvatroCCD.Tests
             Set("fan control int2", "");
             new GXCamera().SaveSettings();
             Assert.Equal(new[] { "0", "5", "0", "2147483647", "0", "1", "0", "2147483647" }, names.Select(n => Get(n)));
+            // Heating and fan that were never set go to the camera as its maximum.
+            ClearLog();
+            Camera(Ccd);
+            Assert.Contains("SetWindowHeating 1001 200", Log());
+            Assert.Contains("SetFan 1001 3", Log());
         }
 
         [Fact]
@@ -74,7 +79,7 @@ namespace ASCOM.RalvatroCCD.Tests
             Assert.True(form.comboReadMode.Enabled && form.numericUpDownPreflash.Enabled && form.trackBarHeating.Enabled
                 && form.numericUpDownCoolerSpeed.Enabled && form.numericUpDownFan.Enabled);
             Assert.False(form.numericUpDownGain.Enabled);
-            Assert.Equal(255, form.trackBarHeating.Maximum);
+            Assert.Equal(200, form.trackBarHeating.Maximum);
 
             form.textBoxCameraID.Text = "2001";
             camera.UpdateReadModes(form);
@@ -100,6 +105,14 @@ namespace ASCOM.RalvatroCCD.Tests
             using (Drive(f => { browse.listBoxCameras.SelectedIndex = 1; Click(f, "OK"); }))
                 browse.ShowDialog();
             Assert.Equal("2001", browse.SelectedCameraId);
+
+            // A camera that another client holds is not listed, and stays connected.
+            GXCamera camera = Camera(Ccd);
+            browse = new CameraBrowse();
+            browse.AddCamera(Ccd);
+            browse.CameraScanDone(true, false);
+            Assert.Empty(browse.listBoxCameras.Items);
+            Assert.True(camera.Connected);
         }
 
         [Fact]

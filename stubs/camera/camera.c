@@ -186,7 +186,7 @@ byte GetIntegerParameter( unsigned handle, unsigned index, unsigned *value )
   case 11: *value = 10000; break;
   case 12: *value = 0; break;
   case 13: *value = IS_CCD ? 2 : 0; break;
-  case 14: *value = IS_CCD ? 255 : 0; break;
+  case 14: *value = IS_CCD ? 200 : 0; break;
   case 15: *value = IS_CCD ? 3 : 0; break;
   case 16: *value = IS_CCD ? 0 : 100; break;
   case 17: *value = 65535; break;
