@@ -370,7 +370,7 @@ namespace ASCOM.RalvatroCCD
             {
                 StringBuilder Info = new StringBuilder(256);
                 String Description;
-                if ((CameraConnected) && (GetStringParameter(CameraHandle, 1, 255, Info) != 0))
+                if ((CameraConnected) && (GetStringParameter(CameraHandle, Drivers.gspManufacturer, 255, Info) != 0))
                 {
                     Description = Info.ToString().Trim();
                 }
@@ -379,10 +379,10 @@ namespace ASCOM.RalvatroCCD
                     LastErrorString = "Camera not connect.";
                     throw new NotConnectedException();
                 }
-                if ((CameraConnected) && (GetStringParameter(CameraHandle, 0, 255, Info) != 0))
+                if ((CameraConnected) && (GetStringParameter(CameraHandle, Drivers.gspCameraDescription, 255, Info) != 0))
                 {
-                    String Manufacturer = Info.ToString().Trim();
-                    if (Manufacturer.Length > 0) Description += ", " + Manufacturer;
+                    String CameraDescription = Info.ToString().Trim();
+                    if (CameraDescription.Length > 0) Description += ", " + CameraDescription;
                 }
                 else
                 {
@@ -418,7 +418,7 @@ namespace ASCOM.RalvatroCCD
                 Byte Value;
                 // When idle, the link is probed and the camera is dropped to disconnected if the
                 // probe fails.
-                if ((GetBooleanParameter(CameraHandle, 0, out Value) == 0) || (Value == 0))
+                if ((GetBooleanParameter(CameraHandle, Drivers.gbpConnected, out Value) == 0) || (Value == 0))
                 {
                     SetCameraConnect(false);
                     LastErrorString = "Connection to camera failed.";
@@ -435,7 +435,7 @@ namespace ASCOM.RalvatroCCD
                 if (CameraConnected)
                 {
                     Byte Value;
-                    if ((GetBooleanParameter(CameraHandle, 0, out Value) == 0) || (Value == 0))
+                    if ((GetBooleanParameter(CameraHandle, Drivers.gbpConnected, out Value) == 0) || (Value == 0))
                     {
                         SetCameraConnect(false);
                         LastErrorString = "Connection to camera failed.";
@@ -484,7 +484,7 @@ namespace ASCOM.RalvatroCCD
             get
             {
                 UInt32 Value;
-                if ((CameraConnected) && (GetIntegerParameter(CameraHandle, 1, out Value) != 0))
+                if ((CameraConnected) && (GetIntegerParameter(CameraHandle, Drivers.gipChipW, out Value) != 0))
                 {
                     return (Int32)Value;
                 }
@@ -497,7 +497,7 @@ namespace ASCOM.RalvatroCCD
             get
             {
                 UInt32 Value;
-                if ((CameraConnected) && (GetIntegerParameter(CameraHandle, 2, out Value) != 0))
+                if ((CameraConnected) && (GetIntegerParameter(CameraHandle, Drivers.gipChipD, out Value) != 0))
                 {
                     return (Int32)Value;
                 }
@@ -515,7 +515,7 @@ namespace ASCOM.RalvatroCCD
                     throw new NotConnectedException();
                 }
                 Single Value;
-                if (GetValue(CameraHandle, 20, out Value) == 0)
+                if (GetValue(CameraHandle, Drivers.gvADCGain, out Value) == 0)
                 {
                     LastErrorString = "ElectronsPerADU is not available.";
                     throw new Exception(LastErrorString);
@@ -535,7 +535,7 @@ namespace ASCOM.RalvatroCCD
             get
             {
                 Byte Value;
-                if ((CameraConnected) && (GetBooleanParameter(CameraHandle, 3, out Value) != 0))
+                if ((CameraConnected) && (GetBooleanParameter(CameraHandle, Drivers.gbpShutter, out Value) != 0))
                 {
                     return (Value != 0);
                 }
@@ -689,7 +689,7 @@ namespace ASCOM.RalvatroCCD
             }
 
             Byte B;
-            if ((GetBooleanParameter(CameraHandle, 0, out B) == 0) || (B == 0))
+            if ((GetBooleanParameter(CameraHandle, Drivers.gbpConnected, out B) == 0) || (B == 0))
             {
                 SetCameraConnect(false);
                 LastErrorString = "Connection to camera failed.";
@@ -698,20 +698,20 @@ namespace ASCOM.RalvatroCCD
             UInt32 ChipWidth, ChipHeight, BinMax;
             // The binning is checked again here because it may have been set while disconnected,
             // when the setters could not read the maximum.
-            GetIntegerParameter(CameraHandle, 5, out BinMax);
+            GetIntegerParameter(CameraHandle, Drivers.gipMaxBinningX, out BinMax);
             if (BinningX > BinMax)
             {
                 LastErrorString = "Invalid horizontal binning (XBin).";
                 throw new Exception("Invalid horizontal binning (XBin).");
             }
-            GetIntegerParameter(CameraHandle, 6, out BinMax);
+            GetIntegerParameter(CameraHandle, Drivers.gipMaxBinningY, out BinMax);
             if (BinningY > BinMax)
             {
                 LastErrorString = "Invalid vertical binning (YBin).";
                 throw new Exception("Invalid vertical binning (YBin).");
             }
-            GetIntegerParameter(CameraHandle, 1, out ChipWidth);
-            GetIntegerParameter(CameraHandle, 2, out ChipHeight);
+            GetIntegerParameter(CameraHandle, Drivers.gipChipW, out ChipWidth);
+            GetIntegerParameter(CameraHandle, Drivers.gipChipD, out ChipHeight);
             if (ImageW == 0) ImageW = (Int32)ChipWidth;
             if (ImageD == 0) ImageD = (Int32)ChipHeight;
             // Subframe checks are made in unbinned pixels: a start or end is multiplied by the
@@ -930,7 +930,7 @@ namespace ASCOM.RalvatroCCD
                     Byte V = 0;
                     // When the camera reports its own timestamp, it replaces the host-side start
                     // time, with fractional seconds added.
-                    if ((GetBooleanParameter(CameraHandle, 16, out V) != 0) && (V != 0))
+                    if ((GetBooleanParameter(CameraHandle, Drivers.gbpGPS, out V) != 0) && (V != 0))
                     {
                         Int32 year, month, day, hour, minute;
                         double second;
@@ -1053,7 +1053,7 @@ namespace ASCOM.RalvatroCCD
                 if (CameraConnected)
                 {
                     UInt32 ValueMax; 
-                    Byte aByte = GetIntegerParameter(CameraHandle, 5, out ValueMax);
+                    Byte aByte = GetIntegerParameter(CameraHandle, Drivers.gipMaxBinningX, out ValueMax);
                     if (value > ValueMax) throw new Exception("Invalid BinX value");
                 }
                 BinningX = (UInt32)value;
@@ -1072,7 +1072,7 @@ namespace ASCOM.RalvatroCCD
                 if (CameraConnected)
                 {
                     UInt32 ValueMax;
-                    Byte aByte = GetIntegerParameter(CameraHandle, 6, out ValueMax);
+                    Byte aByte = GetIntegerParameter(CameraHandle, Drivers.gipMaxBinningY, out ValueMax);
                     if (value > ValueMax) throw new Exception("Invalid BinY value");
                 }
                 BinningY = (UInt32)value;
@@ -1092,7 +1092,7 @@ namespace ASCOM.RalvatroCCD
             get
             {
                 UInt32 ValueMax;
-                if ((CameraConnected) && (GetIntegerParameter(CameraHandle, 5, out ValueMax) != 0))
+                if ((CameraConnected) && (GetIntegerParameter(CameraHandle, Drivers.gipMaxBinningX, out ValueMax) != 0))
                 {
                     return (Int16)ValueMax;
                 }
@@ -1105,7 +1105,7 @@ namespace ASCOM.RalvatroCCD
             get
             {
                 UInt32 ValueMax;
-                if ((CameraConnected) && (GetIntegerParameter(CameraHandle, 6, out ValueMax) != 0))
+                if ((CameraConnected) && (GetIntegerParameter(CameraHandle, Drivers.gipMaxBinningY, out ValueMax) != 0))
                 {
                     return (Int16)ValueMax;
                 }
@@ -1142,7 +1142,7 @@ namespace ASCOM.RalvatroCCD
             get
             {
                 UInt32 Value;
-                if ((CameraConnected) && (GetIntegerParameter(CameraHandle, 3, out Value) != 0))
+                if ((CameraConnected) && (GetIntegerParameter(CameraHandle, Drivers.gipPixelW, out Value) != 0))
                 {
                     // The driver reports pixel size in thousandths of the unit used by PixelSize;
                     // 3800 becomes 3.8.
@@ -1157,7 +1157,7 @@ namespace ASCOM.RalvatroCCD
             get
             {
                 UInt32 Value;
-                if ((CameraConnected) && (GetIntegerParameter(CameraHandle, 4, out Value) != 0))
+                if ((CameraConnected) && (GetIntegerParameter(CameraHandle, Drivers.gipPixelD, out Value) != 0))
                 {
                     return Value / 1000.0;
                 }
@@ -1194,7 +1194,7 @@ namespace ASCOM.RalvatroCCD
             get
             {
                 Single Value;
-                if ((CameraConnected) && (GetValue(CameraHandle, 0, out Value) != 0))
+                if ((CameraConnected) && (GetValue(CameraHandle, Drivers.gvChipTemperature, out Value) != 0))
                 {
                     return Value;
                 }
@@ -1224,7 +1224,7 @@ namespace ASCOM.RalvatroCCD
                             return PowerUtilization * 100;
                         }
                         float Value;
-                        if (GetValue(CameraHandle, 11, out Value) != 0)
+                        if (GetValue(CameraHandle, Drivers.gvPowerUtilization, out Value) != 0)
                         {
                             return Value * 100;
                         }
@@ -1241,7 +1241,7 @@ namespace ASCOM.RalvatroCCD
             get
             {
                 Byte Value;
-                if ((CameraConnected) && (GetBooleanParameter(CameraHandle, 4, out Value) != 0))
+                if ((CameraConnected) && (GetBooleanParameter(CameraHandle, Drivers.gbpCooler, out Value) != 0))
                 {
                     return (Value != 0);
                 }
@@ -1265,19 +1265,19 @@ namespace ASCOM.RalvatroCCD
                     CameraWishTemperature = value;
                 } else {
                     if (value < -200.0 || value > 80.0) throw new Exception("Invalid value.");
-                    float CameraTemperature = 0;
-                    if ((!CameraConnected) || (GetValue(CameraHandle, 0, out CameraTemperature) == 0))
+                    float ChipTemperature = 0;
+                    if ((!CameraConnected) || (GetValue(CameraHandle, Drivers.gvChipTemperature, out ChipTemperature) == 0))
                     {
-                        CameraTemperature = 0;
+                        ChipTemperature = 0;
                     }
                     lock (CoolerLock)
                     {
                         CoolerNextControlTime = DateTime.Now;
                         CameraWishTemperature = value;
                         CoolerTimer.Start();
-                        if (CameraTemperature != 0)
+                        if (ChipTemperature != 0)
                         {
-                            ActSetTemperature = CameraTemperature;
+                            ActSetTemperature = ChipTemperature;
                         }
                     }
                     // Setting a temperature also turns the cooler on.
@@ -1296,7 +1296,7 @@ namespace ASCOM.RalvatroCCD
                     throw new Exception(LastErrorString);
                 }
                 Single Value;
-                if (GetValue(CameraHandle, 1, out Value) == 0)
+                if (GetValue(CameraHandle, Drivers.gvHotTemperature, out Value) == 0)
                 {
                     LastErrorString = "HeatSinkTemperature is not available.";
                     throw new Exception(LastErrorString);
@@ -1311,9 +1311,8 @@ namespace ASCOM.RalvatroCCD
             {
                 return CoolerIsOn;
             }
-            // Turning the cooler off ramps the setpoint toward the temperature read at the index
-            // used here, or toward 20 when that read fails, at the normal speed rather than
-            // stopping at once.
+            // Turning the cooler off ramps the setpoint toward the camera's own temperature, or
+            // toward 20 when that read fails, at the normal speed rather than stopping at once.
             set
             {
                 if (!AbleToCool)
@@ -1323,21 +1322,21 @@ namespace ASCOM.RalvatroCCD
 
                     if (CameraConnected)
                     {
-                        float CameraTemperature = 0;
-                        GetValue(CameraHandle, 0, out CameraTemperature);
+                        float ChipTemperature = 0;
+                        GetValue(CameraHandle, Drivers.gvChipTemperature, out ChipTemperature);
 
                         lock (CoolerLock)
                         {
                             CoolerNextControlTime = DateTime.Now;
                             CoolerTimer.Start();
-                            if (CameraTemperature != 0)
+                            if (ChipTemperature != 0)
                             {
-                                ActSetTemperature = CameraTemperature;
+                                ActSetTemperature = ChipTemperature;
                             }
                             if (!value)
                             {
                                 float CurTemp;
-                                if (GetValue(CameraHandle, 2, out CurTemp) != 0)
+                                if (GetValue(CameraHandle, Drivers.gvCameraTemperature, out CurTemp) != 0)
                                     CameraWishTemperature = CurTemp;
                                 else CameraWishTemperature = 20;
                             }
@@ -1717,7 +1716,7 @@ namespace ASCOM.RalvatroCCD
                             Byte Value = 0;
                             // Decides whether CoolerPower uses the value cached by the clean
                             // timer.
-                            ReadPowerUtilization = ((GetBooleanParameter(CameraHandle, 65536, out Value) != 0) && (Value != 0));
+                            ReadPowerUtilization = ((GetBooleanParameter(CameraHandle, Drivers.gbpReadPowerUtilization, out Value) != 0) && (Value != 0));
                         }
                     }
                     if (CameraHandle != UInt32.MaxValue) 
@@ -1776,8 +1775,8 @@ namespace ASCOM.RalvatroCCD
                 // The sensor is cleared after the shutter cycling so the first exposure does not
                 // start from charge gathered during the test.
                 Driver._ClearSensor(CameraHandle);
-                GetIntegerParameter(CameraHandle, 1, out ChipWidth);
-                GetIntegerParameter(CameraHandle, 2, out ChipHeight);
+                GetIntegerParameter(CameraHandle, Drivers.gipChipW, out ChipWidth);
+                GetIntegerParameter(CameraHandle, Drivers.gipChipD, out ChipHeight);
                 // A zero NumX or NumY means full frame. It is filled in here and again in
                 // StartExposure, because the client may set it back to 0 at any time.
                 if (ImageW == 0) ImageW = (Int32)ChipWidth;
@@ -1792,26 +1791,26 @@ namespace ASCOM.RalvatroCCD
             {
                 Byte Value = 0;
                 UInt32 RetVal = 0;
-                ReadBeforeClose = ((GetBooleanParameter(CameraHandle, 15, out Value) != 0) && (Value != 0));
+                ReadBeforeClose = ((GetBooleanParameter(CameraHandle, Drivers.gbpReadBeforeClose, out Value) != 0) && (Value != 0));
                 // A nonzero value here both enables heating and gives its maximum. MaxHeatingValue
                 // keeps its old value when heating is absent.
-                AbleToHeating = ((GetIntegerParameter(CameraHandle, 14, out RetVal) != 0) && (RetVal != 0));
+                AbleToHeating = ((GetIntegerParameter(CameraHandle, Drivers.gipMaxWindowHeating, out RetVal) != 0) && (RetVal != 0));
                 if (AbleToHeating) MaxHeatingValue = (Int32)RetVal;
-                AbleToPreflash = ((GetBooleanParameter(CameraHandle, 9, out Value) != 0) && (Value != 0));
-                AbleToCool = ((GetBooleanParameter(CameraHandle, 4, out Value) != 0) && (Value != 0));
-                AbleToFan = ((GetBooleanParameter(CameraHandle, 5, out Value) != 0) && (Value != 0));
-                AbleToGuide = ((GetBooleanParameter(CameraHandle, 7, out Value) != 0) && (Value != 0));
-                AbleToGain = ((GetBooleanParameter(CameraHandle, 13, out Value) != 0) && (Value != 0));
+                AbleToPreflash = ((GetBooleanParameter(CameraHandle, Drivers.gbpPreflash, out Value) != 0) && (Value != 0));
+                AbleToCool = ((GetBooleanParameter(CameraHandle, Drivers.gbpCooler, out Value) != 0) && (Value != 0));
+                AbleToFan = ((GetBooleanParameter(CameraHandle, Drivers.gbpFan, out Value) != 0) && (Value != 0));
+                AbleToGuide = ((GetBooleanParameter(CameraHandle, Drivers.gbpGuide, out Value) != 0) && (Value != 0));
+                AbleToGain = ((GetBooleanParameter(CameraHandle, Drivers.gbpGain, out Value) != 0) && (Value != 0));
                 if (AbleToFan)
                 {
-                    if ((GetIntegerParameter(CameraHandle, 15, out RetVal) != 0) && (RetVal != 0))
+                    if ((GetIntegerParameter(CameraHandle, Drivers.gipMaxFan, out RetVal) != 0) && (RetVal != 0))
                     {
                         FanControlMax = (Int32)RetVal;
                     }
                 }
                 if (AbleToGain)
                 {
-                    if ((GetIntegerParameter(CameraHandle, 16, out RetVal) != 0) && (RetVal != 0))
+                    if ((GetIntegerParameter(CameraHandle, Drivers.gipMaxGain, out RetVal) != 0) && (RetVal != 0))
                     {
                         CameraGainMax = RetVal;
                         // The stored gain is clamped to this camera's maximum, since the profile
@@ -1844,7 +1843,7 @@ namespace ASCOM.RalvatroCCD
                 if (CoolerIsOn)
                 {
                     float CurTemp = 0;
-                    if (GetValue(CameraHandle, 0, out CurTemp) != 0)
+                    if (GetValue(CameraHandle, Drivers.gvChipTemperature, out CurTemp) != 0)
                     {
                         if (CameraWishTemperature != CurTemp)
                         {
@@ -1941,7 +1940,7 @@ namespace ASCOM.RalvatroCCD
             if (actionName == "LineTime")
             {
                 UInt32 Value;
-                if ((CameraConnected) && (GetIntegerParameter(CameraHandle, 18, out Value) != 0))
+                if ((CameraConnected) && (GetIntegerParameter(CameraHandle, Drivers.gipLineTime, out Value) != 0))
                 {
                     return Value.ToString();
                 }
@@ -1976,10 +1975,10 @@ namespace ASCOM.RalvatroCCD
                 if (CameraConnected)
                 {
                     Byte value;
-                    if ((GetBooleanParameter(CameraHandle, 128, out value) != 0) && (value != 0))
+                    if ((GetBooleanParameter(CameraHandle, Drivers.gbpRGB, out value) != 0) && (value != 0))
                     {
                         // Bayer offsets are reported only for colour sensors, and each is 0 or 1.
-                        GetBooleanParameter(CameraHandle, 131, out value);
+                        GetBooleanParameter(CameraHandle, Drivers.gbpDebayerXOdd, out value);
                         return value != 0 ? (Int16)(1) : (Int16)(0);
                     }
                     else throw new PropertyNotImplementedException("BayerOffsetX");
@@ -2000,9 +1999,9 @@ namespace ASCOM.RalvatroCCD
                 if (CameraConnected)
                 {
                     Byte value;
-                    if ((GetBooleanParameter(CameraHandle, 128, out value) != 0) && (value != 0))
+                    if ((GetBooleanParameter(CameraHandle, Drivers.gbpRGB, out value) != 0) && (value != 0))
                     {
-                        GetBooleanParameter(CameraHandle, 132, out value);
+                        GetBooleanParameter(CameraHandle, Drivers.gbpDebayerYOdd, out value);
                         return value != 0 ? (Int16)(1) : (Int16)(0);
                     }
                     else throw new PropertyNotImplementedException("BayerOffsetY");
@@ -2040,7 +2039,7 @@ namespace ASCOM.RalvatroCCD
                 if (CameraConnected)
                 {
                     UInt32 Value;
-                    if (GetIntegerParameter(CameraHandle, 10, out Value) != 0) return Value / 1000.0;
+                    if (GetIntegerParameter(CameraHandle, Drivers.gipMaximalExposure, out Value) != 0) return Value / 1000.0;
                     else return 2147483;
                 }
                 else
@@ -2058,7 +2057,7 @@ namespace ASCOM.RalvatroCCD
                 if (CameraConnected)
                 {
                     UInt32 Value;
-                    if (GetIntegerParameter(CameraHandle, 9, out Value) != 0) return Value / 1000000.0;
+                    if (GetIntegerParameter(CameraHandle, Drivers.gipMinimalExposure, out Value) != 0) return Value / 1000000.0;
                     else throw new MethodNotImplementedException("ExposureMin");
                 }
                 else
@@ -2096,9 +2095,9 @@ namespace ASCOM.RalvatroCCD
                 if (CameraConnected)
                 {
                     UInt32 Fast;
-                    if (GetIntegerParameter(CameraHandle, 13, out Fast) == 0) throw new PropertyNotImplementedException();
+                    if (GetIntegerParameter(CameraHandle, Drivers.gipPreviewReadMode, out Fast) == 0) throw new PropertyNotImplementedException();
                     UInt32 Slow;
-                    if (GetIntegerParameter(CameraHandle, 12, out Slow) == 0) throw new PropertyNotImplementedException();
+                    if (GetIntegerParameter(CameraHandle, Drivers.gipDefaultReadMode, out Slow) == 0) throw new PropertyNotImplementedException();
                     // FastReadout only chooses which read-mode index to use; the index comes from
                     // two integer parameters.
                     if (value == true) ReadMode = (Int32)Fast; else ReadMode = (Int32)Slow;
@@ -2202,7 +2201,7 @@ namespace ASCOM.RalvatroCCD
             get
             {
                 StringBuilder Info = new StringBuilder(256);
-                if ((CameraConnected) && (GetStringParameter(CameraHandle, 3, 255, Info) != 0))
+                if ((CameraConnected) && (GetStringParameter(CameraHandle, Drivers.gspChipDescription, 255, Info) != 0))
                 {
                     return Info.ToString().Trim();
                 }
@@ -2221,7 +2220,7 @@ namespace ASCOM.RalvatroCCD
                 if (CameraConnected)
                 {
                     Byte Value;
-                    if ((GetBooleanParameter(CameraHandle, 128, out Value) != 0) && (Value != 0)) return SensorType.RGGB;
+                    if ((GetBooleanParameter(CameraHandle, Drivers.gbpRGB, out Value) != 0) && (Value != 0)) return SensorType.RGGB;
                     else return SensorType.Monochrome;
                 }
                 else
