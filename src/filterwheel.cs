@@ -69,10 +69,10 @@ namespace ASCOM.RalvatroCCD
         public object CameraDriverLock = new object();
 
         /// <summary>
-        /// 0xFFFFFFFF marks "no handle". Every connect and disconnect path checks against this
-        /// value rather than 0.
+        /// UInt32.MaxValue marks "no handle". Every connect and disconnect path checks against
+        /// this value rather than 0.
         /// </summary>
-        uint CameraHandle = 0xFFFFFFFF;
+        uint CameraHandle = UInt32.MaxValue;
 
         /// <summary>
         /// This stays null until the first successful connect. Any Driver call before that throws.
@@ -97,7 +97,7 @@ namespace ASCOM.RalvatroCCD
                 try
                 { CameraId = UInt32.Parse(profile.GetValue(
                                         s_csWheelDriverID, csCameraId, "")); }
-                catch { CameraId = 0; };
+                catch { CameraId = 0; }
             }
         }
 
@@ -153,7 +153,7 @@ namespace ASCOM.RalvatroCCD
                     lock (CameraDriverLock)
                     {
                         if (Driver._GetBooleanParameter(CameraHandle, 
-                                                    (uint)Drivers.gbpConnected, 
+                                                    Drivers.gbpConnected, 
                                                     out cameraReady) == 0
                             || cameraReady == 0)
                         {
@@ -194,13 +194,13 @@ namespace ASCOM.RalvatroCCD
             else if (CameraConnected & !value)
             {
                 //disconnect camera, if connected
-                if (CameraHandle != 0xFFFFFFFF)
+                if (CameraHandle != UInt32.MaxValue)
                 {
                     // The shared connection is released for this camera id, not just for this
                     // wheel's handle. The sentinel reset keeps a later disconnect from releasing
                     // it twice.
                     CameraHandler.DisconnectCamera(CameraId, false, true);
-                    CameraHandle = 0xFFFFFFFF;
+                    CameraHandle = UInt32.MaxValue;
                 }
                 CameraConnected = false;
                 // This must run after CameraConnected is cleared so the wheel stops using the
@@ -217,12 +217,12 @@ namespace ASCOM.RalvatroCCD
         private bool ConnectToCamera()
         {
             //disconnect camera, if connected
-            if (CameraHandle != 0xFFFFFFFF)
+            if (CameraHandle != UInt32.MaxValue)
             {
                 // Any stale handle is dropped first, so a reconnect never holds two references to
                 // the shared connection.
                 CameraHandler.DisconnectCamera(CameraId, false, true);
-                CameraHandle = 0xFFFFFFFF;
+                CameraHandle = UInt32.MaxValue;
             }
 
             if (CameraId == 0)
@@ -242,14 +242,14 @@ namespace ASCOM.RalvatroCCD
             }
 
 
-            if (CameraHandle != 0xFFFFFFFF)
+            if (CameraHandle != UInt32.MaxValue)
             {
                 // Filter data is loaded before CameraConnected turns true, so Names and
                 // FocusOffsets are ready when a client sees the connection.
                 OnCameraConnected();
             }
 
-            CameraConnected = 0xFFFFFFFF != CameraHandle;
+            CameraConnected = UInt32.MaxValue != CameraHandle;
             return CameraConnected;
         }
 
@@ -272,11 +272,10 @@ namespace ASCOM.RalvatroCCD
 
             uint buffer = 0;
 
-            FilterCount = 0;
             // A zero return means the query failed. FilterCount then stays 0, and no arrays are
             // built or replaced.
             if (Driver._GetIntegerParameter(CameraHandle, 
-                            (uint)Drivers.gipFilters, out buffer) != 0)
+                            Drivers.gipFilters, out buffer) != 0)
             {
                 FilterCount = buffer;
             }
@@ -292,7 +291,7 @@ namespace ASCOM.RalvatroCCD
                 // for the terminating zero of the ANSI string.
                 for (uint i = 0; i < FilterCount; ++i)
                     if (Driver._EnumerateFilters2(CameraHandle, 
-                                                  (uint)i, 
+                                                  i, 
                                                   255, 
                                                   strName,
                                                   out color, 
@@ -365,9 +364,7 @@ namespace ASCOM.RalvatroCCD
                 // receive null.
                 if (FilterOffsets == null)
                 {
-                    int[] def = new int[1];
-                    def[0] = 0;
-                    return def;
+                    return new int[] { 0 };
                 }
                 return FilterOffsets;
             }
@@ -384,9 +381,7 @@ namespace ASCOM.RalvatroCCD
                 // then matches the default FocusOffsets.
                 if (FilterNames == null)
                 {
-                    string[] def = new string[1];
-                    def[0] = "<no filters>";
-                    return def;
+                    return new string[] { "<no filters>" };
                 }
                 return FilterNames;
             }
@@ -445,7 +440,7 @@ namespace ASCOM.RalvatroCCD
                 lock (CameraDriverLock)
                 {
                     if (CameraConnected && Driver._GetIntegerParameter(CameraHandle,
-                                            (uint)Drivers.gipLineTime, out lineTime) != 0)
+                                            Drivers.gipLineTime, out lineTime) != 0)
                         return lineTime.ToString();
                 }
                 throw new NotConnectedException();
