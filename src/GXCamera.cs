@@ -257,42 +257,34 @@ namespace ASCOM.RalvatroCCD
         /// </summary>
         public byte GetBooleanParameter(UInt32 Handle, UInt32 Index, out Byte Value)
         {
-            Byte res;
             lock (CameraDriverLock)
             {
-                res = Driver._GetBooleanParameter(Handle, Index, out Value);
+                return Driver._GetBooleanParameter(Handle, Index, out Value);
             }
-            return res;
         }
 
         public byte GetStringParameter(UInt32 Handle, UInt32 Index, Int32 String_HIGH, StringBuilder String)
         {
-            Byte res;
             lock (CameraDriverLock)
             {
-                res = Driver._GetStringParameter(Handle, Index, String_HIGH, String);
+                return Driver._GetStringParameter(Handle, Index, String_HIGH, String);
             }
-            return res;
         }
 
         public byte GetIntegerParameter(UInt32 Handle, UInt32 Index, out UInt32 Value)
         {
-            Byte res;
             lock (CameraDriverLock)
             {
-                res = Driver._GetIntegerParameter(Handle, Index, out Value);
+                return Driver._GetIntegerParameter(Handle, Index, out Value);
             }
-            return res;
         }
 
         public byte GetValue(UInt32 Handle, UInt32 Index, out float Value)
         {
-            Byte res;
             lock (CameraDriverLock)
             {
-                res = Driver._GetValue(Handle, Index, out Value);
+                return Driver._GetValue(Handle, Index, out Value);
             }
-            return res;
         }
 
 
@@ -412,7 +404,7 @@ namespace ASCOM.RalvatroCCD
                 if (ExpInProgress)
                 {
                     // The read is kept only for its effect on ExpInProgress.
-                    bool Test = ImageReady;   // It is for check if exposure is in progress
+                    _ = ImageReady;
                     if (ExpInProgress) return CameraStates.cameraExposing; else return CameraStates.cameraIdle;
                 }
                 Byte Value;
@@ -520,7 +512,7 @@ namespace ASCOM.RalvatroCCD
                     LastErrorString = "ElectronsPerADU is not available.";
                     throw new Exception(LastErrorString);
                 }
-                return (double)Value;
+                return Value;
 
             }
         }
@@ -777,7 +769,7 @@ namespace ASCOM.RalvatroCCD
                 }
                 if (AbleToPreflash)
                 {
-                    Driver._SetPreflash(CameraHandle, (double)(Preflash), (UInt32)(PreflashNumDelete));
+                    Driver._SetPreflash(CameraHandle, Preflash, (UInt32)PreflashNumDelete);
                 }
 
                 Driver._SetBinning(CameraHandle, BinningX, BinningY);
@@ -853,7 +845,7 @@ namespace ASCOM.RalvatroCCD
         {
             lock (ClrTimerLock)
             {
-                if (ClrTimerCounter > 0) { return; };
+                if (ClrTimerCounter > 0) { return; }
                 ClrTimerCounter++;
             }
             // The lock order is ExpLock then CameraDriverLock, the same order as in
@@ -1053,7 +1045,7 @@ namespace ASCOM.RalvatroCCD
                 if (CameraConnected)
                 {
                     UInt32 ValueMax; 
-                    Byte aByte = GetIntegerParameter(CameraHandle, Drivers.gipMaxBinningX, out ValueMax);
+                    GetIntegerParameter(CameraHandle, Drivers.gipMaxBinningX, out ValueMax);
                     if (value > ValueMax) throw new Exception("Invalid BinX value");
                 }
                 BinningX = (UInt32)value;
@@ -1072,7 +1064,7 @@ namespace ASCOM.RalvatroCCD
                 if (CameraConnected)
                 {
                     UInt32 ValueMax;
-                    Byte aByte = GetIntegerParameter(CameraHandle, Drivers.gipMaxBinningY, out ValueMax);
+                    GetIntegerParameter(CameraHandle, Drivers.gipMaxBinningY, out ValueMax);
                     if (value > ValueMax) throw new Exception("Invalid BinY value");
                 }
                 BinningY = (UInt32)value;
@@ -1301,7 +1293,7 @@ namespace ASCOM.RalvatroCCD
                     LastErrorString = "HeatSinkTemperature is not available.";
                     throw new Exception(LastErrorString);
                 }
-                return (double)Value;
+                return Value;
             }
         }
 
@@ -1481,13 +1473,11 @@ namespace ASCOM.RalvatroCCD
         /// </summary>
         public void UpdateReadModes(SetupDialogForm F)
         {
-            uint OldCameraId = CameraId;
             try
             {
                 if (F.CameraIdText != "") CameraId = UInt32.Parse(F.CameraIdText);
             }
             catch {
-                CameraId = OldCameraId;
             }
             try
             {
@@ -1515,7 +1505,7 @@ namespace ASCOM.RalvatroCCD
                     F.numericUpDownCoolerSpeed.Enabled = AbleToCool;
 
                     F.numericUpDownGain.Enabled = AbleToGain;
-                    F.numericUpDownGain.Maximum = (decimal)CameraGainMax;
+                    F.numericUpDownGain.Maximum = CameraGainMax;
 
                     F.numericUpDownFan.Enabled = AbleToFan;
                 }
@@ -1549,9 +1539,8 @@ namespace ASCOM.RalvatroCCD
         /// </summary>
         public void DoSetupDialog()
         {
-            UpdateReadModesDelegate UpdateReadModesPtr = new UpdateReadModesDelegate(UpdateReadModes);
             SetupDialogForm F = new SetupDialogForm();
-            F.UpdateReadModes = UpdateReadModesPtr;
+            F.UpdateReadModes = new UpdateReadModesDelegate(UpdateReadModes);
             F.Text = s_csDriverDescription + " Setup";
             F.textBoxCameraID.Enabled = !CameraConnected;
             F.buttonCameraBrowse.Enabled = !CameraConnected;
@@ -1597,8 +1586,8 @@ namespace ASCOM.RalvatroCCD
             if (AbleToGain)
             {
                 if (CameraActGain > CameraGainMax) CameraActGain = CameraGainMax;
-                F.numericUpDownGain.Maximum = (decimal)CameraGainMax;
-                F.numericUpDownGain.Value = (decimal)CameraActGain;
+                F.numericUpDownGain.Maximum = CameraGainMax;
+                F.numericUpDownGain.Value = CameraActGain;
             }
             if (AbleToHeating)
             {
@@ -1618,7 +1607,7 @@ namespace ASCOM.RalvatroCCD
 
                 if (PreflashNumDelete < (Int32)F.numericUpDownPreflashNumDelete.Minimum) PreflashNumDelete = (Int32)F.numericUpDownPreflashNumDelete.Minimum;
                 if (PreflashNumDelete > (Int32)F.numericUpDownPreflashNumDelete.Maximum) PreflashNumDelete = (Int32)F.numericUpDownPreflashNumDelete.Maximum;
-                F.numericUpDownPreflashNumDelete.Value = (decimal)PreflashNumDelete;
+                F.numericUpDownPreflashNumDelete.Value = PreflashNumDelete;
             } else {
                 F.numericUpDownPreflash.Enabled = false;
                 F.numericUpDownPreflashNumDelete.Enabled = false;
@@ -1671,15 +1660,12 @@ namespace ASCOM.RalvatroCCD
                         lock (CameraDriverLock) { Driver._SetGain(CameraHandle, CameraActGain); }
                     }
                 }
-                UInt32 newCameraId = CameraId;
                 try
                 {
                     if (F.CameraIdText != "") CameraId = UInt32.Parse(F.CameraIdText);
-                    else CameraId = newCameraId;
                 }
                 catch
                 {
-                    CameraId = newCameraId;
                 }
                 // Settings are saved only on OK. Cancel leaves the profile as it was, but
                 // capability and camera changes from the probe remain in memory.
@@ -1736,12 +1722,10 @@ namespace ASCOM.RalvatroCCD
         /// </summary>
         private void OnCameraConnected()
         {
-            object obDriverLock;
             int index;
             // This must run before any lock (CameraDriverLock) below, or the first driver calls
             // would take the old private lock.
-            obDriverLock = CameraHandler.FindId(CameraId, out index).CameraDriverLock;
-            CameraDriverLock = obDriverLock;
+            CameraDriverLock = CameraHandler.FindId(CameraId, out index).CameraDriverLock;
 
             DateTime before;
             TimeSpan openTime;
@@ -1900,9 +1884,7 @@ namespace ASCOM.RalvatroCCD
 
             get
             {
-                String Info;
-                Info = s_csDriverDescription + "\n" + "Copyright © Allerel Instruments®" + "\n" + "http://www.ccd-vendor.example" + "\n" + "info@ccd-vendor.example";
-                return Info;
+                return s_csDriverDescription + "\n" + "Copyright © Allerel Instruments®" + "\n" + "http://www.ccd-vendor.example" + "\n" + "info@ccd-vendor.example";
             }
         }
 
@@ -1912,15 +1894,14 @@ namespace ASCOM.RalvatroCCD
             get
             {
                 Version Ver = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
-                String strRet = string.Format(CultureInfo.InvariantCulture, "{0}.{1}", Ver.Major, Ver.Minor);
-                return strRet;
+                return string.Format(CultureInfo.InvariantCulture, "{0}.{1}", Ver.Major, Ver.Minor);
             }
         }
 
         // Returns the version of the ASCOM library.
         public Int16 InterfaceVersion
         {
-            get { return Convert.ToInt16(2); }
+            get { return 2; }
         }
 
         // This method passes a string with the driver name.
@@ -2185,7 +2166,7 @@ namespace ASCOM.RalvatroCCD
             {
                 if (CameraConnected)
                 {
-                    if (ReadModesCount == 0) { throw new NotImplementedException(); };
+                    if (ReadModesCount == 0) { throw new NotImplementedException(); }
                     return ReadModes;
                 }
                 else

@@ -413,15 +413,12 @@ namespace ASCOM.RalvatroCCD
 
             // An empty or unparsable entry keeps the previous id. The settings are saved in every
             // case, even when nothing changed.
-            uint previousId = CameraId;
             try
             {
                 if (setupForm.CameraIdText != "")
                     CameraId = UInt32.Parse(setupForm.CameraIdText);
-                else
-                    CameraId = previousId;
             }
-            catch { CameraId = previousId; }
+            catch { }
             setupForm.Dispose();
 
             // The new id takes effect on the next connect. An existing connection keeps its old
