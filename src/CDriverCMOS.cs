@@ -96,7 +96,7 @@ namespace ASCOM.RalvatroCCD
                                 Int32 String_HIGH, 
                                 System.Text.StringBuilder String, 
                                 out UInt32 Color, 
-                                out Int32 Offest);
+                                out Int32 Offset);
 
         [DllImport(CameraDriverDllName,
             CallingConvention = CallingConvention.Cdecl,
@@ -232,10 +232,10 @@ namespace ASCOM.RalvatroCCD
                             Int32 String_HIGH, 
                             System.Text.StringBuilder String,
                             out UInt32 Color, 
-                            out Int32 Offest)
+                            out Int32 Offset)
         {
             return EnumerateFilters2(Handle, Index, String_HIGH, String, 
-                                out Color, out Offest);
+                                out Color, out Offset);
         }
 
         public override Byte _EnumerateReadModes(UInt32 Handle, Int32 Index, 

@@ -30,7 +30,7 @@ namespace ASCOM.RalvatroCCD
     [ComVisible(true)]
     public class GXCamera : ICameraV2
     {
-        #region Comunication with camera
+        #region Communication with camera
 
         // USB and ethernet driver
         static string s_csDriverID = "ASCOM.RalvatroCCD.GXCamera";
@@ -637,7 +637,7 @@ namespace ASCOM.RalvatroCCD
                 {
                     ExpTimer.Stop();
                     lock (CameraDriverLock) { Driver._EndExposure(CameraHandle, LastExpUseShutter, 0); }
-                    LoadImageFromaCamera();
+                    LoadImageFromCamera();
                 }
                 ExpInProgress = false;
             }
@@ -897,7 +897,7 @@ namespace ASCOM.RalvatroCCD
                 {
                     Driver._EndExposure(CameraHandle, LastExpUseShutter, 0);
                 }
-                LoadImageFromaCamera();
+                LoadImageFromCamera();
                 ExpInProgress = false;
             }
         }
@@ -906,7 +906,7 @@ namespace ASCOM.RalvatroCCD
         /// The caller must hold ExpLock or be on the exposure path. The clean timer is restarted
         /// only after the download finishes.
         /// </summary>
-        private void LoadImageFromaCamera()
+        private void LoadImageFromCamera()
         {
             lock (CameraDriverLock)
             {
@@ -997,7 +997,7 @@ namespace ASCOM.RalvatroCCD
             {
                 lock (ExpLock)
                 {
-                    if (DownloadNewImage) LoadImageFromaCamera();
+                    if (DownloadNewImage) LoadImageFromCamera();
                     if ((ImageDataW == 0) || ExpInProgress)
                     {
                         LastErrorString = "Image not ready.";
@@ -2141,7 +2141,7 @@ namespace ASCOM.RalvatroCCD
         {
             get
             {
-                // Returned from LoadImageFromaCamera function
+                // Returned from LoadImageFromCamera function
                 return DownloadProgress;
             }
         }
