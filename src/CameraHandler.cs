@@ -97,8 +97,6 @@ namespace ASCOM.RalvatroCCD
     /// </summary>
     public static bool ConnectCamera( UInt32 CameraId, bool Camera, bool Filters )
     {
-      if( Camera ) {
-      }
       int i;
       CameraElem CE = FindId( CameraId, out i );
       if( CE != null ) {
@@ -156,16 +154,9 @@ namespace ASCOM.RalvatroCCD
             CE.Driver._Release( CE.CameraHandle );
           CE.Driver = new CDriverCMOS();
           CE.CameraHandle = CE.Driver._Initialize2( CE.CameraId );
-          if( CE.CameraHandle != UInt32.MaxValue ) {		// check presence of CCD chip
-          }
         }
 
-        if( CE.CameraHandle != UInt32.MaxValue ) {		// check presence of CCD chip
-          if( ( CE.Driver._GetBooleanParameter( CE.CameraHandle, (uint)CBooleanParameter.INTERFACE_CCD_PRESENT, out value ) != 0 ) && ( value != 0 ) ) {
-          }
-        }
-        else {
-          CE.CameraHandle = UInt32.MaxValue;
+        if( CE.CameraHandle == UInt32.MaxValue ) {
           // Undoing only the flags requested in this call leaves the entry alive if another role
           // still holds it.
           CE = FindId( CameraId, out i );
@@ -182,10 +173,7 @@ namespace ASCOM.RalvatroCCD
 
     public static void DisconnectCamera( UInt32 CameraId, bool Camera, bool Filters )
     {
-      if( Camera ) {
-      }
-
-        int i = 0;
+      int i = 0;
       CameraElem CE = FindId( CameraId, out i );
       if( CE != null ) {
         if( Camera )
