@@ -72,8 +72,6 @@ namespace ASCOM.RalvatroCCD
           }
           if( ( CameraHandle != UInt32.MaxValue ) && ( CameraHandle != 0 ) ) {
             StringBuilder Text = new StringBuilder( 256 );
-            float Name;
-            CameraDriver._GetValue( CameraHandle, (uint)CIntValueParameter.INTERFACE_NAME, out Name );
             CameraDriver._GetStringParameter( CameraHandle, (uint)CStringParameter.NAME, 255, Text );
             listBoxCameras.Items.Add( Text.ToString() + " (id=" + Id.ToString() + ")" );
           }

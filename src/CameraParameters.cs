@@ -9,11 +9,6 @@ namespace ASCOM.RalvatroCCD
     INTERFACE_CCD_PRESENT = 0x1000
   }
 
-  public enum CIntValueParameter : uint
-  {
-    INTERFACE_NAME = 0x1000
-  }
-
   public enum CStringParameter : uint
   {
     NAME = 0x1000

@@ -230,7 +230,6 @@ byte GetValue( unsigned handle, unsigned index, float *value )
   case 10: *value = 12.0f; break;
   case 11: *value = (float)power; break;
   case 20: *value = (float)( IS_CCD ? 1.5 : 4.0 / ( 1 + c->gain / 20.0 ) ); break;
-  case 0x1000: *value = 0; break; /* interface: USB */
   default: return 0;
   }
   return 1;
