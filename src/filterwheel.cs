@@ -263,11 +263,11 @@ namespace ASCOM.RalvatroCCD
             System.Text.StringBuilder strName 
                                     = new System.Text.StringBuilder(256);
             uint color;
-            int offset, driverNo;
+            int offset, index;
             // The wheel adopts the lock of the camera entry it shares. Exposures and filter moves
             // on the same native handle then cannot interleave.
             CameraDriverLock 
-                    = CameraHandler.FindId(CameraId, out driverNo)
+                    = CameraHandler.FindId(CameraId, out index)
                                             .CameraDriverLock;
 
             uint buffer = 0;
